@@ -21,7 +21,7 @@ public static class Program
 			GameObject variation = new GameObject("Finale" + i);
 			variation.transform.parent = group.transform;
 			AudioSource source = variation.AddComponent<AudioSource>();
-			source.clip = AudioClip.Create("finale" + i, 44100 * (3 + i), 1, 44100, false);
+			source.clip = AudioClip.Create("finale" + i, 22050 * (6 + i), 1, 44100, false);
 			source.volume = 1f - 0.1f * i;
 		}
 		GameObject music = new GameObject("Music");
