@@ -237,7 +237,7 @@ public class MasterAudio : MonoBehaviour
 		info.source.audio.Stop();
 		if (sourceTrans != null)
 		{
-			info.source.transform.position = sourceTrans.localPosition;
+			info.source.transform.position = sourceTrans.position;
 		}
 		else
 		{

@@ -128,8 +128,11 @@ public class MasterAudioTests
 	{
 		MasterAudio master = MasterAudioTests.Layout(1f);
 		master.masterAudioVolume = 0.5f;
+		// A child of a moved parent, so its local and world positions differ.
 		GameObject target = new GameObject("Target");
-		target.transform.position = new Vector3(1f, 2f, 3f);
+		target.transform.parent = new GameObject("Player").transform;
+		target.transform.parent.position = new Vector3(1f, 2f, 0f);
+		target.transform.localPosition = new Vector3(0f, 0f, 3f);
 		Engine.RunFrames(0.02f);
 		AudioSource source = MasterAudioTests.Variation(master, 0);
 		Assert.True(MasterAudio.PlaySoundVariable(MasterAudio.SoundType.Finale, 0.5f, target.transform));
