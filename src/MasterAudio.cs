@@ -66,14 +66,12 @@ public class MasterAudio : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		List<int> list = new List<int>();
 		MasterAudio.randomizer = new Dictionary<MasterAudio.SoundType, List<int>>();
-		foreach (object obj in Enum.GetValues(typeof(MasterAudio.SoundType)))
+		foreach (MasterAudio.SoundType soundType in Enum.GetValues(typeof(MasterAudio.SoundType)))
 		{
-			MasterAudio.SoundType soundType = (MasterAudio.SoundType)((int)obj);
 			if (soundType != MasterAudio.SoundType.None)
 			{
-				list = new List<int>();
+				List<int> list = new List<int>();
 				string name = Enum.GetName(typeof(MasterAudio.SoundType), soundType);
 				string str = name + "Audio";
 				Transform transform = this.trans.FindChild(str);
@@ -195,7 +193,7 @@ public class MasterAudio : MonoBehaviour
 			if (MasterAudio.shallMusicDuck && MasterAudio.statDuckSounds.Contains(sType))
 			{
 				// Ducks music for 67% of the chosen clip's length, e.g. a 3 s clip gives 2.01 s.
-				MusicDucker.DuckMusicForTime(audioInfo.source.audio.clip.length * 0.67f);
+				MusicDucker.DuckMusicForTime(audioInfo.source.audio.clip.length * MasterAudio.DuckTimePercentage);
 			}
 			return true;
 		}
@@ -229,7 +227,7 @@ public class MasterAudio : MonoBehaviour
 		if (info.source.audio.isPlaying)
 		{
 			float audioPlayedPercentage = AudioUtil.GetAudioPlayedPercentage(info.source);
-			if (audioPlayedPercentage < (float)MasterAudio.statAllowRetriggerPercentage)
+			if (audioPlayedPercentage < MasterAudio.statAllowRetriggerPercentage)
 			{
 				return false;
 			}

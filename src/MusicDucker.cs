@@ -61,7 +61,7 @@ public class MusicDucker : MonoBehaviour
 	/// </summary>
 	private IEnumerator CoUpdate()
 	{
-		yield return new WaitForSeconds(0.1f);
+		yield return new WaitForSeconds(MusicDucker.DELAY_BETWEEN_DUCKING_FRAMES);
 		this.AudioDucking();
 	}
 
