@@ -119,13 +119,7 @@ public class MasterAudio : MonoBehaviour
 		{
 			return;
 		}
-		Debug.LogError(string.Concat(new object[]
-		{
-			"T: ",
-			Time.time,
-			" - MasterAudio ",
-			message
-		}));
+		Debug.LogError("T: " + Time.time + " - MasterAudio " + message);
 	}
 
 	public static bool PlaySound(MasterAudio.SoundType sType)
@@ -170,13 +164,7 @@ public class MasterAudio : MonoBehaviour
 			List<int> list = MasterAudio.randomizer[sType];
 			int index = UnityEngine.Random.Range(0, list.Count);
 			audioInfo = sources[list[index]];
-			MasterAudio.LogIfLoggingEnabled(string.Concat(new object[]
-			{
-				"cueing child {",
-				list[index],
-				"} of ",
-				sType
-			}), sType);
+			MasterAudio.LogIfLoggingEnabled("cueing child {" + list[index] + "} of " + sType, sType);
 			list.RemoveAt(index);
 			if (list.Count == 0)
 			{
