@@ -71,40 +71,40 @@ public class MasterAudio : MonoBehaviour
 		{
 			if (soundType != MasterAudio.SoundType.None)
 			{
-				List<int> list = new List<int>();
+				List<int> shuffleBag = new List<int>();
 				string name = Enum.GetName(typeof(MasterAudio.SoundType), soundType);
-				string str = name + "Audio";
-				Transform transform = this.trans.FindChild(str);
-				List<MasterAudio.AudioInfo> list2 = new List<MasterAudio.AudioInfo>();
-				if (transform == null)
+				string nodeName = name + "Audio";
+				Transform groupTrans = this.trans.FindChild(nodeName);
+				List<MasterAudio.AudioInfo> variations = new List<MasterAudio.AudioInfo>();
+				if (groupTrans == null)
 				{
-					Debug.LogWarning("MasterAudio could not find node named: " + str);
+					Debug.LogWarning("MasterAudio could not find node named: " + nodeName);
 				}
 				else
 				{
-					MasterAudioGroup component = transform.GetComponent<MasterAudioGroup>();
-					if (component == null)
+					MasterAudioGroup group = groupTrans.GetComponent<MasterAudioGroup>();
+					if (group == null)
 					{
 						Debug.LogWarning("MasterAudio could not find 'MasterAudioGroup' script for group '" + name + "'. Skipping this group.");
 					}
 					else
 					{
-						for (int i = 0; i < transform.childCount; i++)
+						for (int i = 0; i < groupTrans.childCount; i++)
 						{
-							AudioSource audio = transform.GetChild(i).audio;
-							list2.Add(new MasterAudio.AudioInfo(audio, audio.volume));
+							AudioSource audio = groupTrans.GetChild(i).audio;
+							variations.Add(new MasterAudio.AudioInfo(audio, audio.volume));
 						}
-						MasterAudio.AudioGroupInfo value = new MasterAudio.AudioGroupInfo(list2, component.groupMasterVolume);
-						MasterAudio.audioSourcesBySoundType.Add(soundType, value);
+						MasterAudio.AudioGroupInfo groupInfo = new MasterAudio.AudioGroupInfo(variations, group.groupMasterVolume);
+						MasterAudio.audioSourcesBySoundType.Add(soundType, groupInfo);
 						// Only groups with several variations get a shuffle bag of indexes. The
 						// single-variation path never reads randomizer.
-						if (list2.Count > 1)
+						if (variations.Count > 1)
 						{
-							for (int j = 0; j < list2.Count; j++)
+							for (int j = 0; j < variations.Count; j++)
 							{
-								list.Add(j);
+								shuffleBag.Add(j);
 							}
-							MasterAudio.randomizer.Add(soundType, list);
+							MasterAudio.randomizer.Add(soundType, shuffleBag);
 						}
 					}
 				}
@@ -161,17 +161,17 @@ public class MasterAudio : MonoBehaviour
 			// The bag holds the indexes not yet picked this cycle, so every variation plays once
 			// before any repeats. The refill adds all indexes, so the last pick of one cycle can
 			// come up again first in the next.
-			List<int> list = MasterAudio.randomizer[sType];
-			int index = UnityEngine.Random.Range(0, list.Count);
-			audioInfo = sources[list[index]];
-			MasterAudio.LogIfLoggingEnabled("cueing child {" + list[index] + "} of " + sType, sType);
-			list.RemoveAt(index);
-			if (list.Count == 0)
+			List<int> shuffleBag = MasterAudio.randomizer[sType];
+			int index = UnityEngine.Random.Range(0, shuffleBag.Count);
+			audioInfo = sources[shuffleBag[index]];
+			MasterAudio.LogIfLoggingEnabled("cueing child {" + shuffleBag[index] + "} of " + sType, sType);
+			shuffleBag.RemoveAt(index);
+			if (shuffleBag.Count == 0)
 			{
 				MasterAudio.LogIfLoggingEnabled("reloading sound: " + sType, sType);
 				for (int i = 0; i < sources.Count; i++)
 				{
-					list.Add(i);
+					shuffleBag.Add(i);
 				}
 			}
 		}
@@ -231,20 +231,19 @@ public class MasterAudio : MonoBehaviour
 		}
 		// Scales from the base volume captured in Start, so repeated plays never compound. For
 		// example 0.8 × 1 × 0.5 × 1 = 0.4.
-		float num = info.originalVolume * volumePercentage * groupVolume * MasterAudio.statMasterAudioVolume;
-		info.source.audio.volume = num;
+		info.source.audio.volume = info.originalVolume * volumePercentage * groupVolume * MasterAudio.statMasterAudioVolume;
 		info.source.audio.Play();
 		return true;
 	}
 
 	public static void TriggerParticleEmission(Transform trans, int particleCount)
 	{
-		ParticleSystem component = trans.GetComponent<ParticleSystem>();
-		if (component == null)
+		ParticleSystem particles = trans.GetComponent<ParticleSystem>();
+		if (particles == null)
 		{
 			return;
 		}
-		component.Emit(particleCount);
+		particles.Emit(particleCount);
 	}
 
 	/// <summary>
