@@ -203,7 +203,7 @@ public class MasterAudio : MonoBehaviour
 		return MasterAudio.PlaySoundAtVolume(sType, volumePercentage, sourceTrans);
 	}
 
-	private static bool PlaySoundIfAvailable(MasterAudio.AudioInfo info, float volumePercentage, float groupVolume, Transform sourceTrans)
+	private static bool PlaySoundIfAvailable(MasterAudio.AudioInfo info, float groupVolume, float volumePercentage, Transform sourceTrans)
 	{
 		if (info.source == null)
 		{
